@@ -58,14 +58,19 @@ namespace KnmRcaunBD
         }
 
         /// <summary>
-        /// Must be called before any other member. Each call builds a new channel and replaces the
-        /// one held in com.
+        /// Must be called before any other member. Each call builds a new channel, replaces the one
+        /// held in com and aborts the one it replaced.
         /// </summary>
         public void Set_Appserver(string valueA, String valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            IAppServerService loCanalAnterior = com;
             com = (new ServiceWrapper<IAppServerService>(valueA, valueB)).Channel;
+            if (loCanalAnterior != null)
+            {
+                ((IClientChannel)loCanalAnterior).Abort();
+            }
 
         }
         private void OnChannelFaulted(object sender, EventArgs e)
@@ -659,7 +664,7 @@ namespace KnmRcaunBD
 
         /// <summary>
         /// A faulted channel has to be aborted, because Close on a faulted WCF channel throws.
-        /// Otherwise the channel is closed normally.
+        /// Otherwise the channel is closed normally, and aborted when Close fails.
         /// </summary>
         public void Dispose()
         {
@@ -674,7 +679,20 @@ namespace KnmRcaunBD
                 }
                 else
                 {
-                    channel.Close();
+                    try
+                    {
+                        channel.Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        channel.Abort();
+                        throw;
+                    }
+                    catch (TimeoutException)
+                    {
+                        channel.Abort();
+                        throw;
+                    }
                 }
             }
         }
