@@ -38,7 +38,7 @@ namespace KnmRcaunBD
         /// Endpoint arguments from the last Set_Appserver, kept so a reconnect builds the channel
         /// the same way.
         /// </summary>
-        String g_valueA, g_valueB;
+        String g_Servidor, g_Puerto;
 
         public KnmRcaun()
         { }
@@ -50,7 +50,7 @@ namespace KnmRcaunBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -59,12 +59,13 @@ namespace KnmRcaunBD
 
         /// <summary>
         /// Must be called before any other member. Each call builds a new channel, replaces the one
-        /// held in com and aborts the one it replaced.
+        /// held in com and aborts the one it replaced. valueA is the server's host name or address,
+        /// valueB its port.
         /// </summary>
         public void Set_Appserver(string valueA, String valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = valueA;
+            g_Puerto = valueB;
             IAppServerService loCanalAnterior = com;
             com = (new ServiceWrapper<IAppServerService>(valueA, valueB)).Channel;
             if (loCanalAnterior != null)
