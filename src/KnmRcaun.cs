@@ -110,27 +110,25 @@ namespace KnmRcaunBD
                 // An exception thrown by the retry inside this catch is not handled by the sibling
                 // catches, so it reaches the caller unwrapped.
                 InicializaServer();
-                object loResultado1;
-                loResultado1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (loResultado1 == null)
+                loResultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (loResultado == null)
                 {
                     return DBNull.Value;
                 }
 
-                return loResultado1;
+                return loResultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object loResultado2;
-                loResultado2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                loResultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (loResultado2 == null)
+                if (loResultado == null)
                 {
                     return DBNull.Value;
                 }
 
-                return loResultado2;
+                return loResultado;
             }
             catch (Exception e)
             {
@@ -148,26 +146,26 @@ namespace KnmRcaunBD
             if (CommandText == null) { CommandText = ""; }
             // A DBNull parameter is sent as an empty string, which then gets wrapped below.
             if (Params is DBNull) { Params = ""; }
-            object[] loVariableTemporal;
+            object[] loParams;
             if (Params is object[] && !(Params is DBNull))
             {
-                loVariableTemporal = (object[])(Params);
+                loParams = (object[])(Params);
             }
             else
             {
                 // A single value is wrapped in a one-element array. For example, DBNull becomes
                 // [""].
-                loVariableTemporal = new object[1];
-                loVariableTemporal[0] = Params;
+                loParams = new object[1];
+                loParams[0] = Params;
             }
 
 
             object loResultado;
             try
             {
-                loResultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref loVariableTemporal, ref OwnerData);
+                loResultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref loParams, ref OwnerData);
                 // Params always comes back as "". The array the server returns through
-                // loVariableTemporal is not passed on to the caller.
+                // loParams is not passed on to the caller.
                 Params = "";
                 return loResultado;
             }
@@ -178,20 +176,18 @@ namespace KnmRcaunBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object loResultado1;
-                loResultado1 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref loVariableTemporal, ref OwnerData);
+                loResultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref loParams, ref OwnerData);
 
                 Params = "";
-                return loResultado1;
+                return loResultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object loResultado2;
-                loResultado2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref loVariableTemporal, ref OwnerData);
+                loResultado = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref loParams, ref OwnerData);
 
                 Params = "";
-                return loResultado2;
+                return loResultado;
 
             }
             catch (Exception e)
@@ -208,20 +204,20 @@ namespace KnmRcaunBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] loVariableTemporal;
+            object[] loData;
             if (!(Data is DBNull))
             {
-                loVariableTemporal = (object[])(Data);
+                loData = (object[])(Data);
             }
             else
             {
-                loVariableTemporal = new object[1];
-                loVariableTemporal[0] = "";
+                loData = new object[1];
+                loData[0] = "";
             }
 
             try
             {
-                return com.AS_DataRequest(ProviderName, loVariableTemporal);
+                return com.AS_DataRequest(ProviderName, loData);
             }
             catch (FaultException e)
             {
@@ -232,7 +228,7 @@ namespace KnmRcaunBD
                 // Only connection loss is retried here. A timeout is reported with the inactivity
                 // message.
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, loVariableTemporal);
+                return com.AS_DataRequest(ProviderName, loData);
             }
             catch (TimeoutException e)
             {
@@ -378,16 +374,12 @@ namespace KnmRcaunBD
                 // Stored before the call so the input stays available for a replay even if this
                 // attempt fails.
                 g_data_in = p_data_in;
-                object[] loVariableTemporal;
+                object[] loDataOut;
                 // p_data_in must be an object[]. Any other type throws InvalidCastException, which
                 // the last catch wraps.
-                loVariableTemporal = (object[])(p_data_in);
+                Int32 lnResultado = com.ProgramLogin((object[])p_data_in, out loDataOut, out p_txtError);
 
-                object[] loVariableTemporal2;
-
-                Int32 lnResultado = (com.ProgramLogin(loVariableTemporal, out loVariableTemporal2, out p_txtError));
-
-                p_data_out = loVariableTemporal2;
+                p_data_out = loDataOut;
                 return lnResultado;
             }
             catch (FaultException e)
@@ -468,9 +460,7 @@ namespace KnmRcaunBD
 
             try
             {
-                DateTime lResultado = (com.BuscarFechaServidor());
-
-                return lResultado;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -522,11 +512,8 @@ namespace KnmRcaunBD
 
             try
             {
-                object[] pArrProgramaEnviar;
-                pArrProgramaEnviar = (object[])(pArrPrograma);
-
                 object[] pDataOUTTemp;
-                com.BuscarPathProgramaArreglo(pArrProgramaEnviar, pStParams, pStTipUsua, pStCodUsua, out pDataOUTTemp);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUTTemp);
 
                 pDataOUT = pDataOUTTemp;
             }
@@ -556,12 +543,7 @@ namespace KnmRcaunBD
 
             try
             {
-                object[] pDataINEnviar;
-                pDataINEnviar = (object[])(pDataIN);
-
-                Int32 lnResultado = (com.GenerarRMT(pDataINEnviar));
-
-                return lnResultado;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -589,10 +571,7 @@ namespace KnmRcaunBD
 
             try
             {
-                object[] pDataINEnviar;
-                pDataINEnviar = (object[])(pDataIN);
-
-                com.AsignaEmpresa(pDataINEnviar);
+                com.AsignaEmpresa((object[])pDataIN);
 
             }
             catch (FaultException e)
@@ -620,15 +599,12 @@ namespace KnmRcaunBD
         public Int32 EjecutarSQL(object pDataIN, out object pDataOUT, out String pStError)
         {
 
-            object[] pDataINEnviar;
             object[] lDataOUTTemp;
             Int32 lnResultado;
 
             try
             {
-                pDataINEnviar = (object[])(pDataIN);
-
-                lnResultado = (com.EjecutarSQL(pDataINEnviar, out lDataOUTTemp, out pStError));
+                lnResultado = com.EjecutarSQL((object[])pDataIN, out lDataOUTTemp, out pStError);
 
                 pDataOUT = lDataOUTTemp;
                 return lnResultado;
@@ -640,17 +616,14 @@ namespace KnmRcaunBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                // pDataIN is cast again so the retry sends the same array as the first attempt.
-                pDataINEnviar = (object[])(pDataIN);
-                lnResultado = (com.EjecutarSQL(pDataINEnviar, out lDataOUTTemp, out pStError));
+                lnResultado = com.EjecutarSQL((object[])pDataIN, out lDataOUTTemp, out pStError);
                 pDataOUT = lDataOUTTemp;
                 return lnResultado;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                pDataINEnviar = (object[])(pDataIN);
-                lnResultado = (com.EjecutarSQL(pDataINEnviar, out lDataOUTTemp, out pStError));
+                lnResultado = com.EjecutarSQL((object[])pDataIN, out lDataOUTTemp, out pStError);
                 pDataOUT = lDataOUTTemp;
                 return lnResultado;
             }
