@@ -67,7 +67,7 @@ namespace KnmRcaunBD
             g_Servidor = valueA;
             g_Puerto = valueB;
             IAppServerService loCanalAnterior = com;
-            com = (new ServiceWrapper<IAppServerService>(valueA, valueB)).Channel;
+            com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
             if (loCanalAnterior != null)
             {
                 ((IClientChannel)loCanalAnterior).Abort();
@@ -147,9 +147,9 @@ namespace KnmRcaunBD
             // A DBNull parameter is sent as an empty string, which then gets wrapped below.
             if (Params is DBNull) { Params = ""; }
             object[] loParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
-                loParams = (object[])(Params);
+                loParams = (object[])Params;
             }
             else
             {
@@ -207,7 +207,7 @@ namespace KnmRcaunBD
             object[] loData;
             if (!(Data is DBNull))
             {
-                loData = (object[])(Data);
+                loData = (object[])Data;
             }
             else
             {
@@ -423,12 +423,12 @@ namespace KnmRcaunBD
             {
                 // This cast sits outside the try, so a non-array input escapes as an unwrapped
                 // InvalidCastException.
-                pDataINEnviar = (object[])(pDataIN);
+                pDataINEnviar = (object[])pDataIN;
             }
             try
             {
                 object[] lDataOUTTemp;
-                Int32 lnResultado = (com.Generic(pDataINEnviar, out lDataOUTTemp));
+                Int32 lnResultado = com.Generic(pDataINEnviar, out lDataOUTTemp);
                 pDataOUT = lDataOUTTemp;
                 return lnResultado;
             }
